@@ -1,0 +1,10 @@
+public enum LayoutScreenType
+{
+    /// <summary>
+    /// Screens that UILayoutManager.ShowWindow switches between.
+    /// </summary>
+    HomeScreen,
+    PaintScreen,
+    PreviewScreen,
+    InfoScreen
+}
