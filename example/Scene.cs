@@ -47,6 +47,7 @@ public sealed class Scene
         var paint = managers.GetComponent<PaintManager>();
         var images = managers.GetComponent<ImageTransformManager>();
         var preview = managers.GetComponent<PreviewManager>();
+        var output = managers.GetComponent<OutputManager>();
 
         RectTransform canvas = Ui("Canvas", null, 1080, 1920, 0, 0, typeof(GraphicRaycaster));
         canvas.localScale = Vector3.one * CanvasScale;
@@ -83,7 +84,7 @@ public sealed class Scene
         images.DummyObjectForCameraPostion = Node("CameraMarker", area, 0, 0).transform;
         Set(images, "userPhotoTransform", photo);
         Button("Preview", PaintScreen.transform, -400, -760, preview.Show3dPreview);
-        Button("Save", PaintScreen.transform, 400, -760, managers.GetComponent<OutputManager>().SaveImage);
+        Button("Save", PaintScreen.transform, 400, -760, output.SaveImage);
         Button("Undo", PaintScreen.transform, -400, -880, paint.Undo);
         Button("Reset", PaintScreen.transform, 400, -880, paint.ResetPaintSettings);
         Swatch = Ui("Swatch", PaintScreen.transform, 80, 80, -480, -820, typeof(Image)).GetComponent<Image>();
@@ -119,12 +120,12 @@ public sealed class Scene
         Set(preview, "previewHolder", holder);
         Set(preview, "aspectRatioFitter", previewImage.GetComponent<AspectRatioFitter>());
         Set(preview, "ParallaxEffectController", parallax);
-        Button("Save", PreviewScreen.transform, 0, -880, managers.GetComponent<OutputManager>().SaveImage);
+        Button("Save", PreviewScreen.transform, 0, -880, output.SaveImage);
 
         InfoScreen = Ui("InfoScreen", canvas, 1080, 1920, 0, 0).gameObject;
         SavedPath = Ui("SavedPath", InfoScreen.transform, 1000, 200, 0, 0, typeof(Text)).GetComponent<Text>();
-        Set(managers.GetComponent<OutputManager>(), "SaveImagePathText", SavedPath);
-        Set(managers.GetComponent<OutputManager>(), "InfoScreenScrollbar",
+        Set(output, "SaveImagePathText", SavedPath);
+        Set(output, "InfoScreenScrollbar",
             Ui("Scrollbar", InfoScreen.transform, 20, 1600, 520, 0, typeof(Scrollbar)).GetComponent<Scrollbar>());
 
         HelpScreen = Ui("HelpScreen", canvas, 1080, 1800, 0, -60).gameObject;

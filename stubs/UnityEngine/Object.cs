@@ -35,7 +35,7 @@ namespace UnityEngine
         /// </summary>
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
-            var map = new Dictionary<Object, Object>();
+            var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone = Clone(original, map);
             foreach (Object copy in map.Values)
                 for (Type type = copy.GetType(); type != null; type = type.BaseType)
