@@ -78,7 +78,7 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             Call("FixedUpdate");
-            foreach (Rigidbody2D body in objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<Rigidbody2D>()))
+            foreach (Rigidbody2D body in Active<Rigidbody2D>())
                 body.transform.position += (Vector3)body.velocity * DeltaTime;
             Call("Update");
             Resume(false);
@@ -95,8 +95,11 @@ namespace UnityEngine
         static IEnumerable<GameObject> Hierarchy(GameObject go) =>
             new[] { go }.Concat(go.transform.children.SelectMany(c => Hierarchy(c.gameObject)));
 
-        static List<MonoBehaviour> Live() =>
-            objects.Where(o => !o.destroyed).SelectMany(o => o.GetComponents<MonoBehaviour>()).Where(b => b.live).ToList();
+        /// <summary>The components of that type on the scene's active objects.</summary>
+        internal static IEnumerable<T> Active<T>() =>
+            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.GetComponents<T>());
+
+        static List<MonoBehaviour> Live() => Active<MonoBehaviour>().Where(b => b.live).ToList();
 
         static void Call(string message)
         {

@@ -25,9 +25,7 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the frame.</summary>
         public static void Destroy(Object obj) => Engine.destroyQueue.Add(obj);
 
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.objects.Where(o => !o.destroyed && o.activeInHierarchy)
-                .SelectMany(o => o.GetComponents<T>()).FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => Engine.Active<T>().FirstOrDefault();
 
         /// <summary>
         /// Clones the GameObject with its components and children; references that pointed inside

@@ -29,8 +29,7 @@ namespace UnityEngine
             hitInfo = default;
             Vector3 d = direction / direction.magnitude;
             float[] o = { origin.x, origin.y, origin.z }, dir = { d.x, d.y, d.z };
-            foreach (BoxCollider box in Engine.objects.Where(go => go.activeInHierarchy)
-                         .SelectMany(go => go.GetComponents<BoxCollider>()).Where(b => b.enabled))
+            foreach (BoxCollider box in Engine.Active<BoxCollider>().Where(b => b.enabled))
             {
                 Vector3 c = box.transform.position, half = Vector3.Scale(box.size, box.transform.lossyScale) / 2;
                 float[] center = { c.x, c.y, c.z }, extent = { Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z) };
