@@ -241,9 +241,10 @@ public class ImageTransformManager : MonoBehaviour
         RenderTexture ScreenRendredTexture = new RenderTexture(rtd);
         ScreenRendredTexture.Create();
         DrawingCaptureCamera.targetTexture = ScreenRendredTexture;
-        // Here the orthographic size always follows the image ratio, with no clamp to the screen
-        // rect as in the preview.
-        DrawingCaptureCamera.orthographicSize = (ScreenRendredTexture.height * 1f) / (ScreenRendredTexture.width * 1f) *2.5f;
+        // The orthographic size follows the image ratio, clamped to the screen rect as in the
+        // preview.
+        DrawingCaptureCamera.orthographicSize = Mathf.Min((ScreenRendredTexture.height * 1f) / (ScreenRendredTexture.width * 1f) *2.5f,
+            mainParentTransform.rect.height * 1f / mainParentTransform.rect.width *2.5f);
         dummyObjectForCalculation.localScale = Vector3.one;
         if (!System.IO.Directory.Exists(folderPath))
         {

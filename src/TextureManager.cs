@@ -24,6 +24,7 @@ public class TextureManager : MonoBehaviour
 
     private Texture2D UserSelectedPhoto;
     private Sprite UserSelectedPhotoSprite;
+    private UnityWebRequest WebRequest;
 
 
 
@@ -60,8 +61,13 @@ public class TextureManager : MonoBehaviour
         if (System.IO.File.Exists(imageAccessUrl))
         {
             TelriZa.FileSaver.OutputManager.UserSelectedNewPhoto = true;
-            // Stops any earlier load so only the latest pick fills the texture.
+            // Stops any earlier load so only the latest pick fills the texture, and releases its
+            // request.
             StopAllCoroutines();
+            if (WebRequest != null)
+            {
+                WebRequest.Dispose();
+            }
             StartCoroutine(DownlodeImage(imageAccessUrl));
         }
         else
@@ -75,7 +81,7 @@ public class TextureManager : MonoBehaviour
     {
         // Backslashes become forward slashes to form a file URI for UnityWebRequest.
         uri = "file://" + uri.Replace("\\", "/");
-        UnityWebRequest WebRequest = UnityWebRequestTexture.GetTexture(uri);
+        WebRequest = UnityWebRequestTexture.GetTexture(uri);
         yield return WebRequest.SendWebRequest();
         if (WebRequest.isDone && string.IsNullOrEmpty(WebRequest.error) && !WebRequest.isHttpError && (!WebRequest.isNetworkError))
         {

@@ -32,10 +32,9 @@ public sealed class App : IDisposable
         return output;
     }
 
-    /// <summary>A 60x40 photo, its pixels a gradient.</summary>
-    public string Photo()
+    /// <summary>A photo, 60x40 unless told, its pixels a gradient.</summary>
+    public string Photo(int width = 60, int height = 40)
     {
-        const int width = 60, height = 40;
         var rgb = new byte[width * height * 3];
         for (int i = 0; i < rgb.Length; i++)
             rgb[i] = (byte)(i * 7 % 256);

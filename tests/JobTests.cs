@@ -216,6 +216,17 @@ public class JobTests
     }
 
     [Fact]
+    public void Save_OfAPhotoTallerThanThePaintAreaFramesItAsThePreviewDoes()
+    {
+        using var app = new App();
+        app.Run("pick " + app.Photo(40, 60), "wait 4", "touch 400,960 500,960", "tap Preview", "wait 1");
+        Camera capture = app.Scene.Find("CaptureCamera").GetComponent<Camera>();
+        float previewSize = capture.orthographicSize;
+        Assert.Contains("screen=Info", app.Run("back", "tap Save", "wait 4"));
+        Assert.Equal(previewSize, capture.orthographicSize);
+    }
+
+    [Fact]
     public void Save_TakesTheNextFreeFolderWhenOneExists()
     {
         using var app = new App();

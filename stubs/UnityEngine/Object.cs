@@ -153,6 +153,8 @@ namespace UnityEngine
                 c.done = true;
         }
 
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this))

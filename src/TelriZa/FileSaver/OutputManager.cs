@@ -20,6 +20,7 @@ namespace TelriZa.FileSaver
         private string GetPlayerPrefName = "lastsaveImage";
         private string FolderPath = string.Empty;
         private int imageIndex = 1;
+        private Coroutine saveCoroutine;
 
         /// <summary>
         /// Static, so it keeps its value across scenes; it decides whether a new numbered folder is
@@ -140,8 +141,11 @@ namespace TelriZa.FileSaver
         /// </summary>
         public void OnRewardedVideoAdsResult(ShowResult result)
         {
-            ImageTransformManager.Manager.StopCoroutine(ImageTransformManager.Manager.Save3DImage(""));
-            ImageTransformManager.Manager.StartCoroutine(ImageTransformManager.Manager.Save3DImage(FolderPath));
+            if (saveCoroutine != null)
+            {
+                ImageTransformManager.Manager.StopCoroutine(saveCoroutine);
+            }
+            saveCoroutine = ImageTransformManager.Manager.StartCoroutine(ImageTransformManager.Manager.Save3DImage(FolderPath));
         }
 
         public void ImageSaveSuccsesfully(string folderPath)

@@ -49,6 +49,8 @@ namespace TelriZa.Paint
 
         private bool isAllowToPaint = false;
 
+        private Coroutine undoCoroutine;
+
         public static PaintManager Manager
         {
             get
@@ -231,8 +233,11 @@ namespace TelriZa.Paint
 
         public void Undo()
         {
-            StopCoroutine(DoUndo());
-            StartCoroutine(DoUndo());
+            if (undoCoroutine != null)
+            {
+                StopCoroutine(undoCoroutine);
+            }
+            undoCoroutine = StartCoroutine(DoUndo());
         }
 
         private IEnumerator DoUndo()

@@ -33,6 +33,7 @@ namespace TelriZa.Preview
         private TelriZa.ParallaxEffect.ParallaxEffectController ParallaxEffectController;
         [HideInInspector]
         public Texture2D depthMap;
+        private Coroutine depthMapCoroutine;
 
 
         /// <summary>
@@ -43,10 +44,12 @@ namespace TelriZa.Preview
         {
             if (TelriZa.Paint.PaintManager.Manager.isUserPaintedDepthMap)
             {
-                // StopCoroutine with a fresh enumerator does not match the running one, so this
-                // stop has no effect.
-                ImageTransformManager.Manager.StopCoroutine(ImageTransformManager.Manager.SetDepthMapPreview());
-                ImageTransformManager.Manager.StartCoroutine(ImageTransformManager.Manager.SetDepthMapPreview());
+                // Stops an earlier capture still running, so two never run at once.
+                if (depthMapCoroutine != null)
+                {
+                    ImageTransformManager.Manager.StopCoroutine(depthMapCoroutine);
+                }
+                depthMapCoroutine = ImageTransformManager.Manager.StartCoroutine(ImageTransformManager.Manager.SetDepthMapPreview());
             }
             else
             {
@@ -63,6 +66,12 @@ namespace TelriZa.Preview
             // is not shown.
             dummyImageForSizeCalculation.gameObject.SetActive(false);
             previewHolder.SetActive(false);
+            // The previous preview sprite is destroyed first so repeated previews do not pile up
+            // sprite objects.
+            if (dummyImageForSizeCalculation.sprite != null)
+            {
+                Destroy(dummyImageForSizeCalculation.sprite);
+            }
             // False keeps the current sprite alive while it is still used by the paint view.
             dummyImageForSizeCalculation.sprite = TextureManager.Manager.GetUserSelectedPhotoSprite(false);
 
