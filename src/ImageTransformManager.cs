@@ -172,16 +172,16 @@ public class ImageTransformManager : MonoBehaviour
         DrawingCaptureCamera.targetTexture = ScreenRendredTexture;
         // Both values are height over width times 2.5; the smaller becomes the orthographic size.
         // For a 1080x1920 rect that is 4.44, and for a 4000x3000 image 1.875, so 1.875 is used.
-        float rectWidth = mainParentTransform.rect.height * 1f / mainParentTransform.rect.width *2.5f;
-        float TextureRotation = (ScreenRendredTexture.height * 1f) / (ScreenRendredTexture.width * 1f) *2.5f;
+        float rectOrthographicSize = mainParentTransform.rect.height * 1f / mainParentTransform.rect.width *2.5f;
+        float textureOrthographicSize = (ScreenRendredTexture.height * 1f) / (ScreenRendredTexture.width * 1f) *2.5f;
 
-        if (TextureRotation>rectWidth)
+        if (textureOrthographicSize>rectOrthographicSize)
         {
-            DrawingCaptureCamera.orthographicSize = rectWidth;
+            DrawingCaptureCamera.orthographicSize = rectOrthographicSize;
         }
         else
         {
-            DrawingCaptureCamera.orthographicSize = TextureRotation;
+            DrawingCaptureCamera.orthographicSize = textureOrthographicSize;
         }
         dummyObjectForCalculation.localScale = Vector3.one;
         // Reading pixels must wait for the end of the frame, after the camera has rendered into
@@ -383,16 +383,16 @@ public class ImageTransformManager : MonoBehaviour
     /// </summary>
     private void ZoomImage(float _zoom)
     {
-        var vector3 = dummyObjectForCalculation.localScale + new Vector3(_zoom, _zoom, _zoom);
-        if (vector3.x<=1)
+        var scale = dummyObjectForCalculation.localScale + new Vector3(_zoom, _zoom, _zoom);
+        if (scale.x<=1)
         {
-            vector3 = Vector3.one;
+            scale = Vector3.one;
         }
-        else if (vector3.x > MaximumZoomLimit)
+        else if (scale.x > MaximumZoomLimit)
         {
-            vector3 = Vector3.one * MaximumZoomLimit;
+            scale = Vector3.one * MaximumZoomLimit;
         }
-        dummyObjectForCalculation.localScale = vector3;
+        dummyObjectForCalculation.localScale = scale;
     }
 
 

@@ -122,9 +122,9 @@ public class TextureManager : MonoBehaviour
     /// Builds a new sprite covering the whole texture, centre pivot; true destroys the previous
     /// sprite first.
     /// </summary>
-    public Sprite GetUserSelectedPhotoSprite(bool textureDelete)
+    public Sprite GetUserSelectedPhotoSprite(bool deletePreviousSprite)
     {
-        if (textureDelete)
+        if (deletePreviousSprite)
         {
             try
             {
@@ -142,8 +142,8 @@ public class TextureManager : MonoBehaviour
         try
         {
             // Throws when no photo is loaded yet; the error is shown and null returned.
-            var texture = new Rect(0f, 0f, UserSelectedPhoto.width, UserSelectedPhoto.height);
-            UserSelectedPhotoSprite = Sprite.Create(UserSelectedPhoto, texture, new Vector2(0.5f, 0.5f));
+            var spriteRect = new Rect(0f, 0f, UserSelectedPhoto.width, UserSelectedPhoto.height);
+            UserSelectedPhotoSprite = Sprite.Create(UserSelectedPhoto, spriteRect, new Vector2(0.5f, 0.5f));
         }
         catch
         {

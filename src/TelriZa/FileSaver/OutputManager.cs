@@ -63,8 +63,8 @@ namespace TelriZa.FileSaver
         {
             try
             {
-                AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.telrizaindia.plugins.UnityBinder");
-                internalStorageUrl = UnityPlayer.CallStatic<string>("GetInternalStoragePath");
+                AndroidJavaClass binder = new AndroidJavaClass("com.telrizaindia.plugins.UnityBinder");
+                internalStorageUrl = binder.CallStatic<string>("GetInternalStoragePath");
             }
             catch (Exception e)
             {
