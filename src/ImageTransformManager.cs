@@ -110,7 +110,7 @@ public class ImageTransformManager : MonoBehaviour
         height = userPhotoImageComponent.mainTexture.height;
         // Width over height, e.g. 4000x3000 gives 1.333, which the aspect fitter applies to the
         // rect.
-        ImageRatio = (width*1f) / (height*1f) * 1f;
+        ImageRatio = width * 1f / height;
         aspectRatioFitter.aspectRatio = ImageRatio;
         coliderSize.x = userPhotoTransform.rect.width;
         coliderSize.y = userPhotoTransform.rect.height;
@@ -172,8 +172,8 @@ public class ImageTransformManager : MonoBehaviour
         DrawingCaptureCamera.targetTexture = ScreenRendredTexture;
         // Both values are height over width times 2.5; the smaller becomes the orthographic size.
         // For a 1080x1920 rect that is 4.44, and for a 4000x3000 image 1.875, so 1.875 is used.
-        float rectOrthographicSize = mainParentTransform.rect.height * 1f / mainParentTransform.rect.width *2.5f;
-        float textureOrthographicSize = (ScreenRendredTexture.height * 1f) / (ScreenRendredTexture.width * 1f) *2.5f;
+        float rectOrthographicSize = mainParentTransform.rect.height / mainParentTransform.rect.width *2.5f;
+        float textureOrthographicSize = ScreenRendredTexture.height * 1f / ScreenRendredTexture.width *2.5f;
 
         if (textureOrthographicSize>rectOrthographicSize)
         {
@@ -203,7 +203,7 @@ public class ImageTransformManager : MonoBehaviour
         }
         catch (System.Exception e)
         {
-            DisplayMassageManager.Manager.ShowError("Preview mode not working \n " + e.Message.ToString(), true);
+            DisplayMassageManager.Manager.ShowError("Preview mode not working \n " + e.Message, true);
         }
 
     }
@@ -243,8 +243,8 @@ public class ImageTransformManager : MonoBehaviour
         DrawingCaptureCamera.targetTexture = ScreenRendredTexture;
         // The orthographic size follows the image ratio, clamped to the screen rect as in the
         // preview.
-        DrawingCaptureCamera.orthographicSize = Mathf.Min((ScreenRendredTexture.height * 1f) / (ScreenRendredTexture.width * 1f) *2.5f,
-            mainParentTransform.rect.height * 1f / mainParentTransform.rect.width *2.5f);
+        DrawingCaptureCamera.orthographicSize = Mathf.Min(ScreenRendredTexture.height * 1f / ScreenRendredTexture.width *2.5f,
+            mainParentTransform.rect.height / mainParentTransform.rect.width *2.5f);
         dummyObjectForCalculation.localScale = Vector3.one;
         if (!System.IO.Directory.Exists(folderPath))
         {
@@ -259,7 +259,7 @@ public class ImageTransformManager : MonoBehaviour
         }
         catch(System.Exception e)
         {
-            DisplayMassageManager.Manager.ShowError("Failed to save main image in storage. \n"+e.Message.ToString(), true);
+            DisplayMassageManager.Manager.ShowError("Failed to save main image in storage. \n"+e.Message, true);
             // Any failed write stops the save, leaving transparency at 1 and the success callback
             // uncalled.
             yield break;
@@ -279,7 +279,7 @@ public class ImageTransformManager : MonoBehaviour
         }
         catch (System.Exception e)
         {
-            DisplayMassageManager.Manager.ShowError("Failed to save depth map in storage. \n" + e.Message.ToString(), true);
+            DisplayMassageManager.Manager.ShowError("Failed to save depth map in storage. \n" + e.Message, true);
             yield break;
         }
         TelriZa.FileSaver.OutputManager.Manager.ImageSaveSuccsesfully(folderPath);
@@ -367,10 +367,9 @@ public class ImageTransformManager : MonoBehaviour
             previusMagnitue = (touch_01_previusPostion - touch_02_previusPostion).magnitude;
             curruntMagnitue = (touch_Id_1.position - touch_Id_2.position).magnitude;
 
-            var magnitue = curruntMagnitue - previusMagnitue;
             // E.g. fingers moving 50 pixels further apart with ZoomSpeed 0.01 add 0.5 to the pivot
             // scale.
-            ZoomImage(magnitue * ZoomSpeed);
+            ZoomImage((curruntMagnitue - previusMagnitue) * ZoomSpeed);
         }
     }
 

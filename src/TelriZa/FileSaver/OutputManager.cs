@@ -69,7 +69,7 @@ namespace TelriZa.FileSaver
             catch (Exception e)
             {
                 DisplayMassageManager.Manager.ShowError("Internal Storage path not accessible for save image. \n" +
-                                                        e.Message.ToString(), true);
+                                                        e.Message, true);
             }
 
             // Appended even when the lookup failed.

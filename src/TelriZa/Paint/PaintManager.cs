@@ -11,7 +11,7 @@ namespace TelriZa.Paint
     /// </summary>
     public class PaintManager : MonoBehaviour
     {
-        [HeaderAttribute("Paint Settings")] public float BrushSize = 0.1f;
+        [Header("Paint Settings")] public float BrushSize = 0.1f;
         public Color PaintColor = Color.white;
         public float DistanceBetweenToSegment = 0.005f;
 
@@ -283,8 +283,7 @@ namespace TelriZa.Paint
         {
             // Maps the slider's 0..1 range to a width of 10..100; for example 0.5 gives 55.
             BrushSize = brushSizeSlider.value * 90 + 10;
-            float temp = brushSizeSlider.value;
-            brushSizeText.text = temp.ToString("F1");
+            brushSizeText.text = brushSizeSlider.value.ToString("F1");
         }
 
         public bool isUserPaintedDepthMap

@@ -75,8 +75,8 @@ namespace TelriZa.Preview
             // False keeps the current sprite alive while it is still used by the paint view.
             dummyImageForSizeCalculation.sprite = TextureManager.Manager.GetUserSelectedPhotoSprite(false);
 
-            float ImageRatio = (dummyImageForSizeCalculation.mainTexture.width * 1f) /
-                          (dummyImageForSizeCalculation.mainTexture.height * 1f);
+            float ImageRatio = dummyImageForSizeCalculation.mainTexture.width * 1f /
+                          dummyImageForSizeCalculation.mainTexture.height;
             dummyImageForSizeCalculation.gameObject.SetActive(true);
             aspectRatioFitter.aspectRatio = ImageRatio;
             // The holder's scale is set to the fitted rect's size in units, making the parallax
@@ -87,7 +87,7 @@ namespace TelriZa.Preview
             ParallaxEffectController.DepthMap = depthMap;
             // The holder is raised by half the parent's top offset to centre it in the visible
             // area.
-            float yPos = dummyImageParent.offsetMax.y * 1f/2f;
+            float yPos = dummyImageParent.offsetMax.y / 2f;
             previewHolder.transform.localPosition = new Vector3(0, yPos, 0);
             previewHolder.SetActive(true);
         }
