@@ -92,7 +92,7 @@ public class ImageTransformManager : MonoBehaviour
     public IEnumerator SetImageRetio()
     {
         // Waits so the new sprite and layout settle before the rect sizes are read.
-        yield return new WaitForSeconds(0.15f);
+        yield return wait;
         DrawingCaptureCamera.gameObject.SetActive(false);
         // Zoom input stays off until the layout below is done.
         isGiveUserControl = false;
@@ -319,7 +319,7 @@ public class ImageTransformManager : MonoBehaviour
 
             // Because && binds tighter than ||, this also runs whenever the second touch begins,
             // regardless of the flag.
-            if (GetInitialPostion & touch_Id_1.phase == TouchPhase.Began || touch_Id_2.phase == TouchPhase.Began)
+            if (GetInitialPostion && touch_Id_1.phase == TouchPhase.Began || touch_Id_2.phase == TouchPhase.Began)
             {
                 GetInitialPostion = false;
                 userPhotoTransform.parent = mainParentTransform;
@@ -346,7 +346,7 @@ public class ImageTransformManager : MonoBehaviour
 
             // On lift or cancel the photo returns to the main parent, keeping whatever scale it
             // gained from the pivot.
-            if (GetInitialPostion & touch_Id_1.phase == TouchPhase.Canceled || touch_Id_2.phase == TouchPhase.Canceled
+            if (GetInitialPostion && touch_Id_1.phase == TouchPhase.Canceled || touch_Id_2.phase == TouchPhase.Canceled
                                ||touch_Id_1.phase==TouchPhase.Ended||touch_Id_2.phase==TouchPhase.Ended)
             {
                 GetInitialPostion = true;
